@@ -183,7 +183,7 @@ public class GameTests
         Assert.Null(Find<PowerupController>());
     }
 
-    static Rigidbody2D[] Rings(Component worm) => worm.GetComponentsInChildren<Rigidbody2D>();
+    static Rigidbody2D[] Bodies(Component worm) => worm.GetComponentsInChildren<Rigidbody2D>();
 
     [Fact]
     public void WormHighlightSweepsAndAHeldReleasePushesTheWave()
@@ -191,7 +191,7 @@ public class GameTests
         Open("Main");
         NoSpawner();
         Engine.Run(1.2f);
-        var rings = Rings(Find<WormController>());
+        var rings = Bodies(Find<WormController>());
         int Selected() => System.Array.FindIndex(rings, r => r.GetComponent<SpriteRenderer>().sprite.name == "selected ring");
         Assert.Equal(10, rings.Length);
         Assert.Equal((int)(10 * (Time.fixedTime % 5) / 5), Selected());
@@ -216,7 +216,7 @@ public class GameTests
         var worm = Find<WormController>();
         var aim = worm.CurrentAngle + 90;
         Scenes.Do("space");
-        var velocity = Rings(worm).Single().velocity;
+        var velocity = Bodies(worm).Single().velocity;
         Assert.Equal(aim, System.MathF.Atan2(velocity.y, velocity.x) * 180 / Mathf.PI, 1);
     }
 
@@ -226,7 +226,7 @@ public class GameTests
         Open("Worm2");
         Engine.Run(1.2f);
         var worm = Find<WormController2>();
-        var rings = Rings(worm);
+        var rings = Bodies(worm);
         var tinted = rings.Where(r => r.GetComponent<SpriteRenderer>().color.g != 255).ToArray();
         Assert.Equal(rings[(int)(10 * (Time.fixedTime % 3) / 3)], Assert.Single(tinted));
         Assert.Equal(worm.LuncableRingColor.g, tinted[0].GetComponent<SpriteRenderer>().color.g);
