@@ -71,8 +71,10 @@ public static class Scenes
         Engine.Step();
     }
 
+    // A click is handled in a frame, so after the scene's Start.
     static void Button<T>(Action<T> press) where T : UnityEngine.Object
     {
+        Engine.Step();
         var target = UnityEngine.Object.FindObjectOfType<T>();
         if (target == null)
             Console.WriteLine("that button is not in this scene");

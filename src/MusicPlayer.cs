@@ -40,8 +40,8 @@ public class MusicPlayer : MonoBehaviour
     {
         if (music.Length > 1)
         {
-            // The starting track is chosen at random when there are several.
-            rand = Random.Range(0, music.Length);
+            // The starting track is chosen at random when there are several; a toggle keeps the one playing.
+            rand = music[randStart].isPlaying ? randStart : Random.Range(0, music.Length);
         }
         else
         {

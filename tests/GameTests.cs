@@ -285,16 +285,21 @@ public class GameTests
     public void MusicPlaysTracksInTurnAndTheButtonTogglesIt()
     {
         Open("Menu");
-        Engine.Step();
+        Scenes.Do("music");
+        Scenes.Do("music");
         var playing = Find<MusicPlayer>().GetComponents<AudioSource>().Single(a => a.isPlaying);
         Engine.Run(playing.clip.length + 0.5f);
         var tracks = Engine.Events.Where(e => e.StartsWith("sound: track")).ToArray();
         Assert.Equal(2, tracks.Length);
         Assert.NotEqual(tracks[0], tracks[1]);
-        Scenes.Do("music");
-        Assert.Equal(("Off", "music on"), (PlayerPrefs.GetString("Music"), Find<MusicPlayer>().MusicButton.sprite.name));
-        Scenes.Do("music");
-        Assert.Equal(("On", "music off"), (PlayerPrefs.GetString("Music"), Find<MusicPlayer>().MusicButton.sprite.name));
+        for (int i = 0; i < 3; i++)
+        {
+            Scenes.Do("music");
+            Assert.Equal(("Off", "music on"), (PlayerPrefs.GetString("Music"), Find<MusicPlayer>().MusicButton.sprite.name));
+            Assert.Equal(0, Find<MusicPlayer>().GetComponents<AudioSource>().Single(a => a.isPlaying).volume);
+            Scenes.Do("music");
+            Assert.Equal(("On", "music off"), (PlayerPrefs.GetString("Music"), Find<MusicPlayer>().MusicButton.sprite.name));
+        }
     }
 
     [Fact]
