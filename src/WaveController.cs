@@ -52,12 +52,12 @@ public class WaveController : MonoBehaviour
 
         // The pulse spans half a sine period. For example, WaveLength 4 gives 0, 0.71, 1, 0.71
         // times MaxHeight.
-        var quarter = Mathf.PI / WaveLength;
-        float i = 0;
+        var step = Mathf.PI / WaveLength;
+        float angle = 0;
         for (int j = 0; j < WaveLength; j++)
         {
-            wave[j] = Mathf.Sin(i) * MaxHeight;
-            i += quarter;
+            wave[j] = Mathf.Sin(angle) * MaxHeight;
+            angle += step;
         }
     }
 
@@ -72,8 +72,8 @@ public class WaveController : MonoBehaviour
             // the pulse at the end.
             if (i > TotalPoints - WaveLength / 2)
             {
-                var z = Mathf.Sin((i - TotalPoints - WaveLength) * Mathf.PI / WaveLength) * MaxHeight;
-                wave[i] = Mathf.Min(wave[i], z);
+                var cap = Mathf.Sin((i - TotalPoints - WaveLength) * Mathf.PI / WaveLength) * MaxHeight;
+                wave[i] = Mathf.Min(wave[i], cap);
             }
         }
 
