@@ -142,11 +142,11 @@ public class WormController : Simpleton<WormController>
         var deltaHead = (headPosition.y - 2) - wormParts[wormParts.Count - 1].transform.position.y;
         wormParts[wormParts.Count - 1].AddForce(new Vector2(0, deltaHead * Time.deltaTime * WaveSpeed * 2));
 
-        float velocity = 0;
+        float heightDifference = 0;
         for (int i = 1; i < wormParts.Count; i++)
         {
             var pDelta = wormParts[i - 1].transform.position.y - wormParts[i].transform.position.y;
-            velocity += Mathf.Abs(pDelta);
+            heightDifference += Mathf.Abs(pDelta);
             wormParts[i - 1].AddForce(new Vector2(0, -pDelta * Time.deltaTime * WaveSpeed));
             // Each pair of neighbouring rings is pulled together, and the forward ring also
             // inherits some of its predecessor's vertical velocity, which is what moves the wave
@@ -159,7 +159,7 @@ public class WormController : Simpleton<WormController>
             // X positions are set directly every frame. The spacing is 0.36 minus a term that
             // grows with the total height difference, so a tall wave packs the rings closer
             // together.
-            wormParts[i].position = new Vector2(wormParts[0].position.x + (0.36f - velocity / wormParts.Count * 0.1f)* i , wormParts[i].position.y);
+            wormParts[i].position = new Vector2(wormParts[0].position.x + (0.36f - heightDifference / wormParts.Count * 0.1f)* i , wormParts[i].position.y);
         }
 
 

@@ -113,11 +113,11 @@ public class WormController2 : Simpleton<WormController>
         var deltaHead = (headPosition.y - 2) - WormParts[WormParts.Count-1].transform.position.y;
         WormParts[WormParts.Count-1].AddForce(new Vector2(0, deltaHead * Time.deltaTime * WaveSpeed*2));
 
-        float velocity = 0;
+        float heightDifference = 0;
         for (int i=1;i < WormParts.Count; i++)
         {
             var pDelta = WormParts[i-1].transform.position.y - WormParts[i].transform.position.y;
-            velocity += Mathf.Abs(pDelta);
+            heightDifference += Mathf.Abs(pDelta);
             WormParts[i - 1].AddForce(new Vector2(0, -pDelta * Time.deltaTime * WaveSpeed));
             WormParts[i].AddForce(new Vector2(0, pDelta * Time.deltaTime * WaveSpeed + WormParts[i - 1].velocity.y * WaveForwardInflunceSpeed));
         }
@@ -126,7 +126,7 @@ public class WormController2 : Simpleton<WormController>
         {
             // The spacing shrinks as the summed height differences grow, so the worm contracts
             // when a wave passes through it.
-            WormParts[i].position = new Vector2(WormParts[0].position.x + (0.36f - velocity / WormParts.Count * 0.1f)* i , WormParts[i].position.y);
+            WormParts[i].position = new Vector2(WormParts[0].position.x + (0.36f - heightDifference / WormParts.Count * 0.1f)* i , WormParts[i].position.y);
         }
 
 
