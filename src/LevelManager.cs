@@ -49,7 +49,7 @@ public class LevelManager : Simpleton<LevelManager>
         for (int i = 0; i < InitialHearts; i++)
         {
             // Hearts appear staggered. For example, 3 hearts show up at 0.2, 0.4 and 0.6 s.
-            Invoke("InstantiateHeart", (0.2f * (i + 1)));
+            Invoke("InstantiateHeart", 0.2f * (i + 1));
         }
     }
 

@@ -78,7 +78,7 @@ public class WormController : Simpleton<WormController>
 
     void SpawnHeadAndTail()
     {
-        var tPos = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.1f, 10)); ;
+        var tPos = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.1f, 10));
         tail = Instantiate(TailPrefab, tPos, transform.rotation, transform);
         tail.GetComponent<SpriteRenderer>().sortingOrder = -1;
 
@@ -107,7 +107,7 @@ public class WormController : Simpleton<WormController>
         {
             // Ring i sits at viewport x = 0.06 + RingsDistnace * (i + 1) / NumRings; with 0.7 and
             // 10 rings that runs from 0.13 to 0.76.
-            var pos = Camera.main.ViewportToWorldPoint(new Vector3(0.06f + RingsDistnace * (i + 1) / (NumRings), 0.1f, 10));
+            var pos = Camera.main.ViewportToWorldPoint(new Vector3(0.06f + RingsDistnace * (i + 1) / NumRings, 0.1f, 10));
             rings[i] = Instantiate(RingPrefab, pos, transform.rotation, transform);
             rings[i].GetComponent<SpriteRenderer>().sortingOrder = i;
             wormParts.Add(rings[i].GetComponent<Rigidbody2D>());
@@ -123,12 +123,12 @@ public class WormController : Simpleton<WormController>
     }
     int UpdateLunchableRing()
     {
-        (rings[preLunchableRing].GetComponent<SpriteRenderer>()).sprite = RingPrefab.GetComponent<SpriteRenderer>().sprite;        
+        rings[preLunchableRing].GetComponent<SpriteRenderer>().sprite = RingPrefab.GetComponent<SpriteRenderer>().sprite;        
         // The highlight sweeps all rings once per TimeToPassAllRings; with 10 rings and 5 s,
         // fixedTime 7.3 gives index 4. The result stays below NumRings because the modulo keeps
         // the ratio under 1.
         preLunchableRing = (int)(NumRings * (Time.fixedTime % TimeToPassAllRings) / TimeToPassAllRings);
-        (rings[preLunchableRing].GetComponent<SpriteRenderer>()).sprite = SelectedWormTexture;
+        rings[preLunchableRing].GetComponent<SpriteRenderer>().sprite = SelectedWormTexture;
         return preLunchableRing;
     }
 

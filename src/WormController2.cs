@@ -41,10 +41,10 @@ public class WormController2 : Simpleton<WormController>
     int preLunchableRing = 0;
     public int UpdateLunchableRing()
     {
-        (rings[preLunchableRing].GetComponent<SpriteRenderer>()).color = new Color32(255, 255, 255, 255);
+        rings[preLunchableRing].GetComponent<SpriteRenderer>().color = new Color32(255, 255, 255, 255);
         // With the default 3 s, each ring is highlighted for 3 / NumRings seconds.
         preLunchableRing =  (int)(NumRings * (Time.fixedTime % TimeToPassAllRings) /TimeToPassAllRings);
-        (rings[preLunchableRing].GetComponent<SpriteRenderer>()).color = LuncableRingColor;
+        rings[preLunchableRing].GetComponent<SpriteRenderer>().color = LuncableRingColor;
         return preLunchableRing;
     }
 
@@ -66,7 +66,7 @@ public class WormController2 : Simpleton<WormController>
 
     void SpawnHeadAndTail()
     {
-        var tPos = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.1f, 10)); ;
+        var tPos = Camera.main.ViewportToWorldPoint(new Vector3(0.05f, 0.1f, 10));
         tail = Instantiate(TailPrefab, tPos, transform.rotation, transform);
         tail.GetComponent<SpriteRenderer>().sortingOrder = -1;
 
@@ -91,7 +91,7 @@ public class WormController2 : Simpleton<WormController>
     {
         for(int i=0;i < NumRings; i++)
         {
-            var pos = Camera.main.ViewportToWorldPoint(new Vector3(0.06f+ RingsDistnace * (i + 1) / (NumRings), 0.1f, 10));            
+            var pos = Camera.main.ViewportToWorldPoint(new Vector3(0.06f+ RingsDistnace * (i + 1) / NumRings, 0.1f, 10));            
             rings[i] = Instantiate(RingPrefab, pos, transform.rotation, transform);
             rings[i].GetComponent<SpriteRenderer>().sortingOrder = i;
             WormParts.Add(rings[i].GetComponent<Rigidbody2D>());
